@@ -1,4 +1,4 @@
-// The start: does the engine's part, builds the scenes in code and plays each job, printing it.
+// The start: does the engine's part, building the scenes, and plays each job.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,11 +23,9 @@ public static class Program {
 		for(int i = 0; i < 3; i++){
 			GameObject button = new GameObject("BtnLevel" + (i + 1));
 			button.AddComponent<UIButton>();
-			button.AddComponent<Collider>();
 			Child(button, "Label");
 			manager.btnLevels[i] = button;
 		}
-		manager.buttons = manager.btnLevels;
 		new GameObject("AndroidGoogleAds").AddComponent<AndroidGoogleAdsExample>();
 		return manager;
 	}
@@ -50,7 +48,8 @@ public static class Program {
 	}
 
 	public static void Panel(){
-		new GameObject("AdNetwork").AddComponent<AdNetwork>();
+		if(!GameObject.Find("AdNetwork"))
+			new GameObject("AdNetwork").AddComponent<AdNetwork>();
 		GameObject gui = new GameObject("AdNetworkGUI");
 		GameObject grid = Child(gui, "Grid");
 		grid.AddComponent<UICenterOnChild>();
@@ -59,11 +58,10 @@ public static class Program {
 		item.AddComponent<itemClicked>();
 		Child(gui, "lblTitle").AddComponent<UILabel>();
 		Child(gui, "lblGameName").AddComponent<UILabel>();
-		Child(gui, "Outline");
 	}
 
 	public static List<GameObject> Items(){
-		return Engine.objects.FindAll(o => o.activeInHierarchy && o.GetComponent<itemClicked>() != null);
+		return Engine.objects.FindAll(o => o.activeInHierarchy && o.GetComponent<itemClicked>());
 	}
 
 	public static string Buttons(LevelManager menu){
@@ -92,13 +90,9 @@ public static class Program {
 			menu.levelClicked("BtnLevel3");
 			Console.WriteLine("buttons: " + Buttons(menu));
 			menu.levelClicked("BtnLevel1");
-			Console.WriteLine("loader shown: " + menu.loader.activeSelf + ", level saved: " + PlayerPrefs.GetInt("currentLevel"));
-			GameObject car = Parking();
-			for(int z = -8; z <= 0; z += 2){
-				car.transform.localPosition = new Vector3(0, 0, z);
-				car.rigidbody.velocity = new Vector3(0, 0, z < 0 ? 2 : 0);
-				Engine.Frame();
-			}
+			Console.WriteLine("loader shown: " + menu.loader.activeSelf);
+			Parking();
+			Engine.Frame();
 			menu.init();
 			Console.WriteLine("parked: " + GameObject.Find("GameManager").GetComponent<GameManager>().isParked + "\nbuttons: " + Buttons(menu));
 		}

@@ -73,8 +73,8 @@ public class AdNetwork : MonoBehaviour {
 	}
 
 	void Update(){
-		//Check to see if our GUI exists from the other scenes. This is run once.
-		if(!foundGUI){
+		//Check to see if our GUI exists from the other scenes. This is run once per scene.
+		if(!foundGUI || !AdNetworkGUI){
 			if(GameObject.Find("AdNetworkGUI") != null){
 				AdNetworkGUI = GameObject.Find("AdNetworkGUI");
 				GameItemPrefab = GameObject.Find("GameItemPrefab");
@@ -87,6 +87,10 @@ public class AdNetwork : MonoBehaviour {
 				
 				GameObject.Find("Grid").GetComponent<UICenterOnChild>().onCenter += OnItemCentered;
 				AdNetworkGUI.SetActive(false);
+				if(Games != null){
+					SetGUI();
+					Games.ForEach(SetImageOnGUI);
+				}
 			}
 		}
 	}
@@ -106,6 +110,8 @@ public class AdNetwork : MonoBehaviour {
 	IEnumerator FetchAdNetwork(){
 		WWW www = new WWW(urlGame);
 		yield return www;
+		while(!AdNetworkGUI)
+			yield return null;
 		
 		string xmlText = www.text;   
 

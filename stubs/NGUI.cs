@@ -14,6 +14,5 @@ public class UITexture : MonoBehaviour {
 }
 
 public class UICenterOnChild : MonoBehaviour {
-	public delegate void OnCenterCallback(GameObject centeredObject);
-	public OnCenterCallback onCenter;
+	public System.Action<GameObject> onCenter;
 }

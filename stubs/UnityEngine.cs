@@ -56,6 +56,8 @@ namespace UnityEngine {
 	}
 
 	public class Object {
+		// As in Unity, an object gone from the scene is false.
+		public static implicit operator bool(Object o){ return o is GameObject g ? Engine.objects.Contains(g) : o != null; }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation){
 			GameObject from = (GameObject)original;
 			GameObject copy = new GameObject(from.name + "(Clone)");

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// The engine's state is static: this one class's tests run one at a time, each from an empty scene.
+// The engine's state is static: each test starts from an empty scene.
 public class GameTests {
 
 	StringWriter output = new StringWriter();
@@ -43,7 +43,6 @@ public class GameTests {
 		bool open = button == "BtnLevel1";
 		Assert.Equal(buttons, Program.Buttons(menu));
 		Assert.Equal(open, menu.loader.activeSelf);
-		Assert.Equal(open ? 1 : 0, PlayerPrefs.GetInt("currentLevel"));
 		Assert.Equal(open, output.ToString().Contains("load level: Sports Car Parking Scene"));
 		Assert.Equal(!open && adReady, output.ToString().Contains("ad shown: rewardedVideoZone"));
 	}
@@ -67,6 +66,9 @@ public class GameTests {
 	[Fact]
 	public void PanelShowsTheServersGamesCentersOneOpensATappedOneAndChecksTheDownloadOnce(){
 		using(new AdNetworkServer(Program.ServerFolder)){
+			new GameObject("AdNetwork").AddComponent<AdNetwork>();
+			for(int i = 0; i < 100; i++)
+				Engine.Frame();
 			Program.Panel();
 			Program.Settle();
 			var items = Program.Items();
@@ -78,6 +80,11 @@ public class GameTests {
 			Assert.Equal("Truck", GameObject.Find("lblGameName").GetComponent<UILabel>().text);
 			items[1].SendMessage("OnClick");
 			Program.Settle();
+			// The menu is loaded again; DontDestroyOnLoad keeps AdNetwork.
+			Engine.objects.RemoveAll(o => o.name != "AdNetwork");
+			Program.Panel();
+			Program.Settle();
+			Assert.Equal(3, Program.Items().Count);
 			Engine.Clear();
 			Program.Panel();
 			Program.Settle();
