@@ -98,9 +98,9 @@ public class AdNetwork : MonoBehaviour {
 	void OnItemCentered(GameObject centeredObject){
 		
 		UILabel lbl = lblGameName.GetComponent<UILabel>();
-		// Items are keyed by Name plus index, e.g. "Racer" with index 2 gives "Racer2", so games
+		// Items are keyed by Name plus index, e.g. "Racer" with index 2 gives "Racer_2", so games
 		// with the same name still get distinct objects.
-		Game game = Games.Find(asd => (asd.Name + asd.index) == centeredObject.name);
+		Game game = Games.Find(asd => (asd.Name + "_" + asd.index) == centeredObject.name);
 		lbl.text = game.Name;
 		
 		
@@ -200,7 +200,7 @@ public class AdNetwork : MonoBehaviour {
 			go.transform.localPosition = childPos;
 			go.transform.localScale = GameItemPrefab.transform.localScale;
 
-			go.name = game.Name + game.index;
+			go.name = game.Name + "_" + game.index;
 			go.SetActive(true);
 		}
 
@@ -209,12 +209,12 @@ public class AdNetwork : MonoBehaviour {
 	}
 
 	void SetImageOnGUI(Game game){
-		GameObject.Find(game.Name + game.index).GetComponent<UITexture>().mainTexture = game.Image;
+		GameObject.Find(game.Name + "_" + game.index).GetComponent<UITexture>().mainTexture = game.Image;
 	}
 
 	public void ItemClicked(string name){
 
-		Game game = Games.Find(asd => (asd.Name + asd.index) == name);
+		Game game = Games.Find(asd => (asd.Name + "_" + asd.index) == name);
 		Application.OpenURL("market://details?id=" + game.Bundle);
 		StartCoroutine(LogClick(game));
 

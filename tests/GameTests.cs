@@ -73,7 +73,7 @@ public class GameTests {
 			Program.Settle();
 			var items = Program.Items();
 			Assert.Equal("More games", GameObject.Find("lblTitle").GetComponent<UILabel>().text);
-			Assert.Equal(new[] { "Racer0", "Racer1", "Truck2" }, items.Select(i => i.name));
+			Assert.Equal(new[] { "Racer_0", "Racer_1", "Truck_2" }, items.Select(i => i.name));
 			Assert.Equal(new[] { 43f, 213f, 383f }, items.Select(i => i.transform.localPosition.x));
 			Assert.All(items, i => Assert.NotEmpty(((Texture2D)i.GetComponent<UITexture>().mainTexture).data));
 			GameObject.Find("Grid").GetComponent<UICenterOnChild>().onCenter(items[2]);
