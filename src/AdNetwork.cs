@@ -81,8 +81,8 @@ public class AdNetwork : MonoBehaviour {
 				GameItemPrefab.SetActive(false);
 				lblTitle = GameObject.Find("lblTitle");
 					
-				outline = GameObject.Find("Outline");; 
-				lblGameName = GameObject.Find("lblGameName");;
+				outline = GameObject.Find("Outline"); 
+				lblGameName = GameObject.Find("lblGameName");
 				foundGUI = true;
 				
 				GameObject.Find("Grid").GetComponent<UICenterOnChild>().onCenter += OnItemCentered;
@@ -100,7 +100,7 @@ public class AdNetwork : MonoBehaviour {
 		UILabel lbl = lblGameName.GetComponent<UILabel>();
 		// Items are keyed by Name plus index, e.g. "Racer" with index 2 gives "Racer_2", so games
 		// with the same name still get distinct objects.
-		Game game = Games.Find(asd => (asd.Name + "_" + asd.index) == centeredObject.name);
+		Game game = Games.Find(g => (g.Name + "_" + g.index) == centeredObject.name);
 		lbl.text = game.Name;
 		
 		
@@ -190,7 +190,7 @@ public class AdNetwork : MonoBehaviour {
 	
 		foreach(Game game in Games)
 		{
-			GameObject go = (GameObject)(Instantiate(GameItemPrefab, new Vector3(0, 0, 0), Quaternion.identity));
+			GameObject go = (GameObject)Instantiate(GameItemPrefab, new Vector3(0, 0, 0), Quaternion.identity);
 			go.transform.parent = GameItemPrefab.transform.parent;
 			go.transform.localPosition = GameItemPrefab.transform.localPosition;
 
@@ -214,7 +214,7 @@ public class AdNetwork : MonoBehaviour {
 
 	public void ItemClicked(string name){
 
-		Game game = Games.Find(asd => (asd.Name + "_" + asd.index) == name);
+		Game game = Games.Find(g => (g.Name + "_" + g.index) == name);
 		Application.OpenURL("market://details?id=" + game.Bundle);
 		StartCoroutine(LogClick(game));
 
